@@ -27,6 +27,7 @@ public class InAppPurchaseFacade: IDisposable {
 	}
 
 	public void RequestPurchase(string productID, string payload) {
+		this.cls_IAP.Call ("requestPurchase", productID, payload);
 	}
 
 	public void Dispose() {
