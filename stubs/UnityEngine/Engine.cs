@@ -53,11 +53,10 @@ namespace UnityEngine
 			foreach (GameObject go in objects)
 				foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
 				{
-					if (!go.active || go.destroyed || !go.inScene || behaviour.destroyed) break;
-					if (!behaviour.started) { behaviour.started = true; Call(behaviour, "Start"); }
-					Call(behaviour, "Update");
+					if (!behaviour.started && Live(go, behaviour)) { behaviour.started = true; Call(behaviour, "Start"); }
+					if (Live(go, behaviour)) Call(behaviour, "Update");
 				}
-			foreach (GameObject go in objects.Where(go => go.active && !go.destroyed))
+			foreach (GameObject go in objects.Where(go => go.active && !go.destroyed && !Doomed(go)))
 				foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
 					Call(behaviour, "OnGUI");
 			guiClick = null;
@@ -94,6 +93,18 @@ namespace UnityEngine
 
 		internal static void Destroy(Object obj) { if (!ReferenceEquals(obj, null)) doomed.Add(obj); }
 
+		static bool Live(GameObject go, MonoBehaviour behaviour)
+		{
+			return go.active && go.inScene && !go.destroyed && !Doomed(go) && !doomed.Contains(behaviour);
+		}
+
+		/// <summary>An object being destroyed (with its parent) stays until the end of the frame but gets no more calls.</summary>
+		static bool Doomed(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.parent) if (doomed.Contains(t.gameObject)) return true;
+			return false;
+		}
+
 		/// <summary>Every pair of enabled box colliders on active objects, one with a Rigidbody, whose bounds
 		/// begin to overlap, or whose overlap turns from trigger into solid, gets OnTriggerEnter when either
 		/// is a trigger, else OnCollisionEnter, on both objects.</summary>
@@ -128,7 +139,7 @@ namespace UnityEngine
 
 		static void Send(GameObject go, string method, object arg)
 		{
-			if (!go.active || go.destroyed) return;
+			if (!go.active || go.destroyed || Doomed(go)) return;
 			foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray()) Call(behaviour, method, arg);
 		}
 
@@ -159,7 +170,7 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				Debug.LogError(e.InnerException);
+				Debug.LogError(type.Name + "." + name + ": " + e.InnerException.GetType().Name + ": " + e.InnerException.Message);
 			}
 			return true;
 		}
