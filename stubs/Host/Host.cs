@@ -39,9 +39,9 @@ public static class Host
 	}
 
 	/// <summary>The repo's Assets folder, found upward from the program.</summary>
-	static string AssetsFolder()
+	public static string AssetsFolder()
 	{
-		for (DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+		for (DirectoryInfo dir = new DirectoryInfo(Path.GetDirectoryName(typeof(Host).Assembly.Location)); dir != null; dir = dir.Parent)
 			if (File.Exists(Path.Combine(dir.FullName, "Game.csproj"))) return Path.Combine(dir.FullName, "Assets");
 		return Path.GetFullPath("Assets");
 	}

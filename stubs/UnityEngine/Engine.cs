@@ -257,6 +257,7 @@ namespace UnityEngine
 			Time.timeScale = 1;
 			Time.time = 0;
 			AudioListener.volume = 1;
+			PlayerPrefs.Forget();
 			nextLevel = null;
 			QuitRequested = false;
 		}

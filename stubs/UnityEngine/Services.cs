@@ -76,6 +76,8 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void Forget() { store = null; }
+
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { int value; return Data.ints.TryGetValue(key, out value) ? value : defaultValue; }
 		public static void SetInt(string key, int value) { Data.ints[key] = value; }

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the host in this process, on its own PlayerPrefs file and data folder, and keeps what it prints.</summary>
+public sealed class HostRun : IDisposable
+{
+	readonly TextWriter console = Console.Out;
+	readonly StringWriter output = new StringWriter();
+	public readonly string Folder = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
+	public string Data = Host.AssetsFolder();
+
+	public HostRun()
+	{
+		Directory.CreateDirectory(Folder);
+		Console.SetOut(output);
+	}
+
+	/// <summary>A fresh launch of the host at this scene: engine, facades and PlayerPrefs are read anew.</summary>
+	public HostRun Start(string scene)
+	{
+		Engine.Reset();
+		foreach (Type facade in new[] { typeof(GoogleAnalyticsFacade), typeof(InAppPurchaseFacade), typeof(FacebookPluginFacade), typeof(AlertDialogFacade) })
+			facade.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Host.Start(scene, Path.Combine(Folder, "prefs.json"), Data);
+		return this;
+	}
+
+	public HostRun Do(params string[] commands)
+	{
+		foreach (string command in commands) Host.Do(command);
+		return this;
+	}
+
+	/// <summary>Makes a chunk as a designer does (level-design scene, place, Create Level) in this run's own data folder.</summary>
+	public HostRun Chunk(string scene, params string[] places)
+	{
+		Data = Path.Combine(Folder, "Assets");
+		Directory.CreateDirectory(Path.Combine(Data, "Resources", "SerializadedLevels"));
+		return Start(scene).Do(places).Do("gui Create Level");
+	}
+
+	public string Output { get { return output.ToString(); } }
+
+	public static GameObject Find(string name) { return GameObject.Find(name); }
+	public static T Get<T>(string name) where T : class { return GameObject.Find(name).GetComponent<T>(); }
+	public static T Field<T>(object target, string name)
+	{
+		return (T) target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(console);
+		Directory.Delete(Folder, true);
+	}
+}
