@@ -9,7 +9,6 @@ using Xunit;
 /// <summary>Runs the host in this process, on its own PlayerPrefs file and data folder, and keeps what it prints.</summary>
 public sealed class HostRun : IDisposable
 {
-	readonly TextWriter console = Console.Out;
 	readonly StringWriter output = new StringWriter();
 	public readonly string Folder = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
 	public string Data = Host.AssetsFolder();
@@ -17,7 +16,7 @@ public sealed class HostRun : IDisposable
 	public HostRun()
 	{
 		Directory.CreateDirectory(Folder);
-		Console.SetOut(output);
+		Engine.Out = output;
 	}
 
 	/// <summary>A fresh launch of the host at this scene: engine, facades and PlayerPrefs are read anew.</summary>
@@ -55,7 +54,7 @@ public sealed class HostRun : IDisposable
 
 	public void Dispose()
 	{
-		Console.SetOut(console);
+		Engine.Out = Console.Out;
 		Directory.Delete(Folder, true);
 	}
 }

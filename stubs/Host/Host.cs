@@ -35,7 +35,7 @@ public static class Host
 		Application.dataPath = dataPath;
 		Engine.SceneBuilder = Scenes.Build;
 		Engine.LoadScene(scene);
-		Console.WriteLine("scene " + scene);
+		Engine.Out.WriteLine("scene " + scene);
 	}
 
 	/// <summary>The repo's Assets folder, found upward from the program.</summary>
@@ -71,14 +71,14 @@ public static class Host
 				case "purchase": InAppPurchaseFacade.Instance.RequestPurchase(words[1], words.Length > 2 ? words[2] : ""); break;
 				case "look": Look(); break;
 				case "quit": Engine.Quit(); break;
-				default: Console.WriteLine("unknown command: " + words[0]); break;
+				default: Engine.Out.WriteLine("unknown command: " + words[0]); break;
 			}
 		}
 		catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is NullReferenceException)
 		{
-			Console.WriteLine("cannot " + line.Trim() + ": " + e.Message);
+			Engine.Out.WriteLine("cannot " + line.Trim() + ": " + e.Message);
 		}
-		if (Application.loadedLevelName != scene) Console.WriteLine("scene " + Application.loadedLevelName);
+		if (Application.loadedLevelName != scene) Engine.Out.WriteLine("scene " + Application.loadedLevelName);
 	}
 
 	static void Frames(int count)
@@ -128,7 +128,7 @@ public static class Host
 			if (toggle != null) line += " state=" + toggle.StateNum;
 			UIButton button = go.GetComponent<UIButton>();
 			if (button != null) line += " frame=" + button.frame;
-			Console.WriteLine("  " + line);
+			Engine.Out.WriteLine("  " + line);
 		}
 	}
 }

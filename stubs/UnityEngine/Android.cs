@@ -45,7 +45,7 @@ namespace UnityEngine
 
 		protected void Invoke(object target, string methodName, object[] args)
 		{
-			Console.WriteLine("[java] " + className + "." + methodName + "(" + string.Join(", ", args.Select(Show)) + ")");
+			Engine.Out.WriteLine("[java] " + className + "." + methodName + "(" + string.Join(", ", args.Select(Show)) + ")");
 			MethodInfo method = type.GetMethods().FirstOrDefault(m => m.Name == methodName && m.IsStatic == (target == null) && m.GetParameters().Length == args.Length);
 			if (method == null) throw new Exception("java.lang.NoSuchMethodError: " + className + "." + methodName);
 			method.Invoke(target, args.Select(a => a is AndroidJavaObject ? ((AndroidJavaObject) a).instance : a).ToArray());
@@ -92,7 +92,7 @@ namespace UnityEngine.Java
 	{
 		public static bool Paid;
 		public void initialize(Activity activity) { }
-		public void requestPurchase(string productID, string payload) { Console.WriteLine("[java] purchase " + productID + ": " + (Paid ? "paid" : "unpaid")); }
+		public void requestPurchase(string productID, string payload) { Engine.Out.WriteLine("[java] purchase " + productID + ": " + (Paid ? "paid" : "unpaid")); }
 	}
 
 	/// <summary>The player's answer comes back as the Java side's message would: OnClick on the object AlertDialogPlugin.</summary>

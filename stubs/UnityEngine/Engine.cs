@@ -20,6 +20,8 @@ namespace UnityEngine
 		/// <summary>Builds the named scene's objects; false for a name the host does not know.</summary>
 		public static Func<string, bool> SceneBuilder;
 		public static string PrefsFile = "PlayerPrefs.json";
+		/// <summary>Where the log and the Java stand-ins print.</summary>
+		public static System.IO.TextWriter Out = Console.Out;
 		public static readonly List<string> Errors = new List<string>();
 		public static bool QuitRequested { get; private set; }
 		/// <summary>Unscaled time: audio keeps playing while the game is paused.</summary>

@@ -52,7 +52,7 @@ namespace UnityEngine
 		/// <summary>The switch happens at the end of the frame.</summary>
 		public static void LoadLevel(string name) { Engine.nextLevel = name; }
 		public static void LoadLevelAsync(string name) { Engine.nextLevel = name; }
-		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
+		public static void OpenURL(string url) { Engine.Out.WriteLine("OpenURL " + url); }
 		public static void Quit() { Engine.Quit(); }
 	}
 
@@ -95,12 +95,12 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message) { Engine.Out.WriteLine(message); }
 
 		internal static void LogError(object message)
 		{
 			Engine.Errors.Add(message.ToString());
-			Console.WriteLine("Error: " + message);
+			Engine.Out.WriteLine("Error: " + message);
 		}
 	}
 
