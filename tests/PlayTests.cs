@@ -12,7 +12,7 @@ public class PlayTests
 	/// <summary>The game on a chunk of its own in bucket 00, which LevelLoader plays before any other.</summary>
 	static HostRun Game(params string[] places)
 	{
-		return new HostRun().Chunk("00_test", places).Start("game");
+		return new HostRun().Chunk("00_test", places).Start("game").Do("frames 1");
 	}
 
 	/// <summary>Runs frames until the condition holds; false if it never does within the limit.</summary>
@@ -120,5 +120,134 @@ public class PlayTests
 		Assert.InRange(ground, 75, 85);
 		Assert.InRange(tree / ground, 1.8f, 2.3f);
 		Assert.InRange(net / ground, 3.6f, 4.5f);
+	}
+
+	[Fact]
+	public void BreakablePlatformBreaksWithoutBounceCloudExplodesAndMoversPaceWithTheirSounds()
+	{
+		using (var run = Game("place Breakable_Platform 0 70", "place Platform_Solid -130 600"))
+		{
+			PackedSprite plank = HostRun.Get<PackedSprite>("Breakable_Platform(Clone)");
+			Assert.True(Until(run, () => plank.GetCurAnim() != null));
+			Assert.Equal("break", plank.GetCurAnim().name);
+			Assert.True(GoatScript.ySpeed < 0);
+			run.Do("frames 20");
+			Assert.True(plank.transform.position.y < 60);
+		}
+		using (var run = Game("place Cloud 0 70", "place Platform_Solid -130 600"))
+		{
+			PackedSprite cloud = HostRun.Get<PackedSprite>("Cloud(Clone)");
+			Assert.True(Until(run, () => cloud.GetCurAnim() != null));
+			Assert.Equal("explode", cloud.GetCurAnim().name);
+			Assert.True(GoatScript.ySpeed > 0);
+			Assert.True(cloud.GetComponent<BoxCollider>().isTrigger);
+		}
+		using (var run = Game("place Movable_Platform 0 200"))
+		{
+			Transform mover = HostRun.Find("Movable_Platform(Clone)").transform;
+			AudioSource sound = mover.GetComponent<AudioSource>();
+			run.Do("frames 60");
+			Assert.InRange(mover.position.x, -55, -45);
+			Assert.Equal("fx_foward", sound.clip.name);
+			Assert.True(sound.loop && sound.isPlaying);
+			Assert.True(Until(run, () => sound.clip.name == "fx_click"));
+			Assert.InRange(mover.position.x, -117, -114);
+			run.Do("frames 60");
+			Assert.True(mover.position.x > -100);
+			Assert.Equal("fx_foward", sound.clip.name);
+		}
+	}
+
+	[Fact]
+	public void RocketCarriesTheGoatUpItsHeightBurstsItsBoxAndLetsGoWithItsSpeed()
+	{
+		using (var run = Game("place Rocket 0 100", "place Platform_Solid -130 900"))
+		{
+			GameObject rocket = HostRun.Find("Rocket(Clone)");
+			Assert.True(Until(run, () => Goat.parent != null));
+			Assert.Same(rocket.transform, Goat.parent);
+			Assert.Equal("rocket_goat_fly", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
+			run.Do("frames 2", "tilt 0 -0.3 0", "frames 30");
+			Transform box = HostRun.Find("RocketBox(Clone)").transform;
+			Assert.NotEqual(box.position, box.Find("Piece_01").position);
+			Assert.True(rocket.transform.position.x > 5);
+			Assert.True(Until(run, () => Goat.parent == null));
+			Assert.InRange(Goat.position.y, 590, 620);
+			Assert.True(GoatScript.ySpeed > 200);
+		}
+		using (var run = Game("place EagleRocket 0 100", "place Platform_Solid -130 900"))
+		{
+			Assert.True(Until(run, () => Goat.parent != null));
+			Assert.Equal("eagle_goat_fly", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
+			run.Do("frames 2");
+			Assert.True(HostRun.Find("EagleBox(Clone)").active);
+		}
+	}
+
+	[Fact]
+	public void ShieldIconTurnsTheShieldOnWhichBlinksAndEnds()
+	{
+		using (var run = Game("place Shield_Icon 0 100", "place Platform_Solid -130 900"))
+		{
+			Assert.True(Until(run, () => GoatScript.IsShield));
+			GameObject icon = HostRun.Find("Shield_Icon(Clone)");
+			Transform shield = Goat.Find("Shield(Clone)");
+			Assert.Equal("fx_shield_on", shield.GetComponent<AudioSource>().clip.name);
+			run.Do("frames 2");
+			Assert.False(icon.active);
+			Assert.Contains(icon, HostRun.Get<LevelLoader>("LevelLoader").buffer["Shield_Icon"]);
+			Assert.True(HostRun.Find("Shield_IconBox(Clone)").active);
+			run.Do("frames 300");
+			var depths = new HashSet<float>();
+			for (int i = 0; i < 60; i++) { run.Do("frames 1"); depths.Add(shield.position.z); }
+			Assert.Equal(new HashSet<float> { 0, -1000 }, depths);
+			Assert.True(GoatScript.IsShield);
+			Assert.True(Until(run, () => !GoatScript.IsShield, 300));
+			Assert.Equal("fx_shield_off", shield.GetComponent<AudioSource>().clip.name);
+		}
+	}
+
+	[Fact]
+	public void EnemiesKillAnUnshieldedGoatUnlessStompedFromAbove()
+	{
+		using (var run = Game("place Spider 0 100", "place Platform_Solid -130 600"))
+		{
+			Assert.True(Until(run, () => GoatScript.IsDead, 120));
+			Assert.Equal("die", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
+			Assert.Contains("trackEvent(\"Endless Gameplay Mode\", \"Die\", \"Level_00_test\", 1)", run.Output);
+		}
+		using (var run = Game("place Vulture 45 100", "place Platform_Solid -130 600"))
+		{
+			Assert.True(Until(run, () => GoatScript.IsDead, 120));
+		}
+		using (var run = Game("place Spider 70 40", "place Platform_Solid -130 600"))
+		{
+			GameObject spider = HostRun.Find("Spider(Clone)");
+			run.Do("frames 49", "hold RightArrow", "frames 50", "release RightArrow");
+			Assert.True(Until(run, () => spider.GetComponent<PackedSprite>().GetCurAnim().name == "bump", 60));
+			run.Do("frames 30");
+			Assert.False(GoatScript.IsDead);
+			Assert.Equal("fx_spider_die_1", spider.GetComponent<AudioSource>().clip.name);
+			Assert.True(spider.transform.position.y < 40);
+			Assert.True(HostRun.Find("SpiderBlood(Clone)").active);
+			Assert.True(Goat.position.y > 100);
+		}
+	}
+
+	[Fact]
+	public void DashGoesToTheMarkedTargetKillsItAndBouncesOff()
+	{
+		using (var run = Game("place Spider 0 170", "place Platform_Solid -130 600"))
+		{
+			GameObject spider = HostRun.Find("Spider(Clone)");
+			Assert.True(Until(run, () => HostRun.Find("DashTarget(Clone)") != null, 120));
+			Assert.Same(spider, HostRun.Get<DashTarget>("DashTarget(Clone)").attachedTo);
+			run.Do("tap");
+			Assert.True(GoatScript.isDash);
+			Assert.Contains("\"Used Dash\"", run.Output);
+			Assert.True(Until(run, () => spider.GetComponent<PackedSprite>().GetCurAnim().name == "bump", 60));
+			Assert.True(Until(run, () => GoatScript.ySpeed > 200, 60));
+			Assert.False(GoatScript.IsDead);
+		}
 	}
 }
