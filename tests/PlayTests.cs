@@ -250,4 +250,137 @@ public class PlayTests
 			Assert.False(GoatScript.IsDead);
 		}
 	}
+
+	[Fact]
+	public void ALongClimbStreamsNewChunksAndReusesPooledElements()
+	{
+		using (var run = new HostRun().Start("game"))
+		{
+			var platforms = new HashSet<int>();
+			var chunks = new HashSet<string>();
+			for (int i = 0; i < 300; i++)
+			{
+				run.Do("frames 10");
+				foreach (UnityEngine.Object o in UnityEngine.Object.FindSceneObjectsOfType(typeof(GameObject)))
+					if (o.name == "Platform_Solid(Clone)") platforms.Add(o.GetInstanceID());
+				chunks.Add(HostRun.Get<LevelLoader>("LevelLoader").getCurrentLevel());
+			}
+			Assert.True(Goat.position.y > 2500, "climbed " + Goat.position.y);
+			Assert.InRange(platforms.Count, 5, 20);
+			Assert.Subset(new HashSet<string> { null, "01_column", "02_clouds", "03_springs" }, chunks);
+			Assert.Contains("02_clouds", chunks);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void ScoreIsTheHeightCountedUpOnTheLabelAndZeroBelowAHundred()
+	{
+		using (var run = new HostRun().Start("game"))
+		{
+			SpriteText label = HostRun.Get<SpriteText>("ScoreLabel");
+			var shown = new List<int>();
+			float top = 0;
+			for (int i = 0; i < 600; i++)
+			{
+				run.Do("frames 1");
+				shown.Add(int.Parse(label.Text));
+				top = Math.Max(top, Goat.position.y);
+			}
+			Assert.Equal(Mathf.RoundToInt(top), HostRun.Get<Score>("Score").MyScore);
+			Assert.Equal(shown.OrderBy(n => n), shown);
+			Assert.True(shown.Where(n => n > 0).Min() >= 100);
+			int first = shown.FindIndex(n => n > 0);
+			Assert.True(shown[first + 1] > shown[first] && shown[first + 1] < shown[first] + 30, "counted up, not jumped");
+			Assert.InRange(HostRun.Get<Score>("Score").MyScore - shown.Last(), 0, 30);
+		}
+	}
+
+	[Fact]
+	public void CameraFollowsUpOnlyAndTheBackgroundsRecycleAndChangeArtworkByScore()
+	{
+		using (var run = new HostRun().Start("game"))
+		{
+			Transform camera = HostRun.Find("Main Camera").transform;
+			run.Do("frames 400");
+			float highest = camera.position.y;
+			Assert.True(highest > 200);
+			Until(run, () => GoatScript.ySpeed < 0);
+			run.Do("frames 5");
+			Assert.True(Goat.position.y < highest);
+			Assert.Equal(highest, camera.position.y);
+			Assert.Equal(highest, HostRun.Find("BackgroundCamera").transform.position.y);
+			run.Do("frames 5600");
+			Assert.True(HostRun.Get<Score>("Score").MyScore > 5000);
+			var tiles = UnityEngine.Object.FindSceneObjectsOfType(typeof(PackedSprite)).Cast<PackedSprite>().Where(t => t.name == "BackgroundTile(Clone)").ToList();
+			Assert.Equal(8, tiles.Count);
+			Assert.True(tiles.Min(t => t.transform.position.y) > 1000, "the lowest tiles went to the top");
+			Assert.Contains(tiles, t => t.GetCurAnim() != null && t.GetCurAnim().name != "Background_art0");
+			Assert.InRange(HostRun.Find("BackgroundCamera_03").transform.position.y, -284.65f + 50, -284.65f + 70);
+			Assert.Equal("Background_03_art0", HostRun.Get<PackedSprite>("Background_03Tile(Clone)").GetCurAnim().name);
+		}
+	}
+
+	[Fact]
+	public void StarRacesToTheSavedBestAndPassingItPausesForTheNewHighScore()
+	{
+		using (var run = new HostRun())
+		{
+			run.Start("menu");
+			PlayerPrefs.SetString("Scores", "{\"Normal\":[{\"Name\":\"Ann\",\"Score\":300.0}]}");
+			PlayerPrefs.Save();
+			run.Start("game").Do("frames 2");
+			Assert.Equal("300", HostRun.Get<SpriteText>("HighScoreLabel").Text);
+			Transform star = HostRun.Find("ProgStar").transform;
+			float low = star.position.y;
+			Assert.True(Until(run, () => HostRun.Get<Score>("Score").MyScore > 200));
+			Assert.True(star.position.y > low);
+			Assert.True(Until(run, () => Time.timeScale == 0));
+			Assert.Equal("light", star.GetComponent<PackedSprite>().GetCurAnim().name);
+			Assert.True(Until(run, () => HostRun.Find("NewHighScoreEffects") != null, 30));
+			Assert.Equal(star.parent.position.x, star.position.x);
+			float goat = Goat.position.y;
+			run.Do("frames 10");
+			Assert.Equal(goat, Goat.position.y);
+			Assert.True(Until(run, () => Time.timeScale == 1, 300));
+			run.Do("frames 2");
+			Assert.Null(HostRun.Find("ProgStar"));
+			Assert.Null(HostRun.Find("NewHighScoreEffects"));
+		}
+	}
+
+	[Fact]
+	public void TutorialGoesAtItsScoreAndSpriteAnimationsFreezeWhilePaused()
+	{
+		using (var run = new HostRun().Start("game"))
+		{
+			run.Do("frames 2", "click PauseButton");
+			PackedSprite tutorial = HostRun.Get<PackedSprite>("Tutorial");
+			Assert.True(tutorial.paused);
+			run.Do("click PauseButton");
+			Assert.False(tutorial.paused);
+			Assert.True(Until(run, () => HostRun.Find("Tutorial") == null));
+			Assert.True(HostRun.Get<Score>("Score").MyScore >= 300);
+			Assert.Null(HostRun.Find("Tutorial_Tilt_text"));
+		}
+	}
+
+	[Fact]
+	public void BlockBackgroundAddsUpItsChildrensSpriteHeights()
+	{
+		using (var run = new HostRun().Start("game"))
+		{
+			var block = new GameObject("Block");
+			foreach (float height in new[] { 120f, 200f })
+			{
+				var tile = new GameObject("Tile");
+				tile.AddComponent<PackedSprite>().height = height;
+				tile.transform.parent = block.transform;
+			}
+			BlockBackground background = block.AddComponent<BlockBackground>();
+			run.Do("frames 1");
+			Assert.Equal(320, background.height);
+			Assert.Equal(2, background.childCount);
+		}
+	}
 }

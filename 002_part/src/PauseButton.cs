@@ -18,7 +18,7 @@ public class PauseButton : MonoBehaviour
 	
 	private Goat goat;
 	
-	private bool isPaused = true;
+	private bool isPaused = false;
 	
 	private GameObject Menu
 	{
