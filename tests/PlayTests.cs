@@ -383,4 +383,29 @@ public class PlayTests
 			Assert.Equal(2, background.childCount);
 		}
 	}
+
+	[Fact]
+	public void FarBackgroundsFollowTheScoreShowTheTilesInViewCycleThemAndGo()
+	{
+		using (var run = new HostRun().Start("game"))
+		{
+			run.Do("frames 1");
+			Score score = HostRun.Get<Score>("Score");
+			var far = HostRun.Field<IList<GameObject>>(HostRun.Get<Background_04>("BackgroundCamera_04"), "backgrounds");
+			typeof(Score).GetField("distance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(score, 75000f);
+			run.Do("frames 3");
+			Assert.InRange(HostRun.Find("BackgroundCamera_04").transform.position.y, 507, 508);
+			Assert.True(far[0].active);
+			Assert.Equal("Background_04_art0", far[0].GetComponent<PackedSprite>().GetCurAnim().name);
+			for (float distance = 75000; distance <= 200000; distance += 1000)
+			{
+				typeof(Score).GetField("distance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(score, distance);
+				run.Do("frames 2");
+			}
+			Assert.False(far[0].active);
+			Assert.Equal(942.3416f + 3 * 480, far[0].transform.position.y, 2);
+			Assert.Contains(far, t => t.active && t.GetComponent<PackedSprite>().GetCurAnim().name != "Background_04_art0");
+			Assert.Null(HostRun.Find("BackgroundCamera_03"));
+		}
+	}
 }

@@ -27,7 +27,7 @@ namespace UnityEngine
 		/// <summary>Unscaled time: audio keeps playing while the game is paused.</summary>
 		public static float RealTime { get; private set; }
 
-		internal static IEnumerable<GameObject> Scene { get { return scene.Where(go => !go.destroyed); } }
+		internal static IEnumerable<GameObject> Scene { get { return scene; } }
 
 		internal static void Enter(GameObject go) { go.inScene = true; scene.Add(go); }
 
