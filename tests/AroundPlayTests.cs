@@ -6,17 +6,12 @@ using Xunit;
 
 public class AroundPlayTests
 {
-	static bool Until(HostRun run, System.Func<bool> condition, int limit = 600)
-	{
-		for (int i = 0; i < limit && !condition(); i++) run.Do("frames 1");
-		return condition();
-	}
 
 	/// <summary>A game whose goat meets a spider from below, dies and falls to the Game Over panel.</summary>
 	static HostRun GameOver(HostRun run)
 	{
 		run.Chunk("00_test", "place Spider 0 100", "place Platform_Solid -130 600").Start("game");
-		Assert.True(Until(run, () => HostRun.Find("GameOver(Clone)") != null));
+		Assert.True(run.Until(() => HostRun.Find("GameOver(Clone)") != null));
 		return run;
 	}
 
@@ -62,7 +57,7 @@ public class AroundPlayTests
 			run.Start("game").Do("frames 1");
 			GameObject hud = HostRun.Find("HUD_Camera");
 			run.Do("frames 139", "hold RightArrow", "frames 60", "release RightArrow");
-			Assert.True(Until(run, () => HostRun.Get<Goat>("Goat").IsDead));
+			Assert.True(run.Until(() => HostRun.Get<Goat>("Goat").IsDead));
 			Assert.Equal("die", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
 			Assert.Equal("fx_die", HostRun.Get<AudioSource>("Goat").clip.name);
 			Assert.Contains("\"Die\", \"Level_00_test\"", run.Output);

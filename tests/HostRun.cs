@@ -43,6 +43,13 @@ public sealed class HostRun : IDisposable
 		return Start(scene).Do(places).Do("gui Create Level");
 	}
 
+	/// <summary>Runs frames until the condition holds; false if it never does within the limit.</summary>
+	public bool Until(Func<bool> condition, int limit = 600)
+	{
+		for (int i = 0; i < limit && !condition(); i++) Host.Do("frames 1");
+		return condition();
+	}
+
 	public string Output { get { return output.ToString(); } }
 
 	public static GameObject Find(string name) { return GameObject.Find(name); }

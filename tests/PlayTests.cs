@@ -15,22 +15,12 @@ public class PlayTests
 		return new HostRun().Chunk("00_test", places).Start("game").Do("frames 1");
 	}
 
-	/// <summary>Runs frames until the condition holds; false if it never does within the limit.</summary>
-	static bool Until(HostRun run, Func<bool> condition, int limit = 600)
-	{
-		for (int i = 0; i < limit; i++)
-		{
-			if (condition()) return true;
-			run.Do("frames 1");
-		}
-		return condition();
-	}
 
 	/// <summary>How high the goat rises from its next bounce.</summary>
 	static float Rebound(HostRun run)
 	{
-		Until(run, () => GoatScript.ySpeed <= 0);
-		Until(run, () => GoatScript.ySpeed > 0);
+		run.Until(() => GoatScript.ySpeed <= 0);
+		run.Until(() => GoatScript.ySpeed > 0);
 		float from = Goat.position.y, peak = from;
 		while (GoatScript.ySpeed > 0) { run.Do("frames 1"); peak = Math.Max(peak, Goat.position.y); }
 		return peak - from;
@@ -95,8 +85,8 @@ public class PlayTests
 			Assert.True(Goat.localScale.x < 0);
 			Assert.True(Goat.position.x < 0);
 			run.Do("tilt 0 0 0", "frames 30", "hold RightArrow");
-			Assert.True(Until(run, () => Goat.position.x > 150, 400));
-			Assert.True(Until(run, () => Goat.position.x < -150, 60), "wrapped round: " + Goat.position.x);
+			Assert.True(run.Until(() => Goat.position.x > 150, 400));
+			Assert.True(run.Until(() => Goat.position.x < -150, 60), "wrapped round: " + Goat.position.x);
 			Assert.True(Goat.localScale.x > 0);
 		}
 	}
@@ -128,7 +118,7 @@ public class PlayTests
 		using (var run = Game("place Breakable_Platform 0 70", "place Platform_Solid -130 600"))
 		{
 			PackedSprite plank = HostRun.Get<PackedSprite>("Breakable_Platform(Clone)");
-			Assert.True(Until(run, () => plank.GetCurAnim() != null));
+			Assert.True(run.Until(() => plank.GetCurAnim() != null));
 			Assert.Equal("break", plank.GetCurAnim().name);
 			Assert.True(GoatScript.ySpeed < 0);
 			run.Do("frames 20");
@@ -137,7 +127,7 @@ public class PlayTests
 		using (var run = Game("place Cloud 0 70", "place Platform_Solid -130 600"))
 		{
 			PackedSprite cloud = HostRun.Get<PackedSprite>("Cloud(Clone)");
-			Assert.True(Until(run, () => cloud.GetCurAnim() != null));
+			Assert.True(run.Until(() => cloud.GetCurAnim() != null));
 			Assert.Equal("explode", cloud.GetCurAnim().name);
 			Assert.True(GoatScript.ySpeed > 0);
 			Assert.True(cloud.GetComponent<BoxCollider>().isTrigger);
@@ -150,7 +140,7 @@ public class PlayTests
 			Assert.InRange(mover.position.x, -55, -45);
 			Assert.Equal("fx_foward", sound.clip.name);
 			Assert.True(sound.loop && sound.isPlaying);
-			Assert.True(Until(run, () => sound.clip.name == "fx_click"));
+			Assert.True(run.Until(() => sound.clip.name == "fx_click"));
 			Assert.InRange(mover.position.x, -117, -114);
 			run.Do("frames 60");
 			Assert.True(mover.position.x > -100);
@@ -164,20 +154,20 @@ public class PlayTests
 		using (var run = Game("place Rocket 0 100", "place Platform_Solid -130 900"))
 		{
 			GameObject rocket = HostRun.Find("Rocket(Clone)");
-			Assert.True(Until(run, () => Goat.parent != null));
+			Assert.True(run.Until(() => Goat.parent != null));
 			Assert.Same(rocket.transform, Goat.parent);
 			Assert.Equal("rocket_goat_fly", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
 			run.Do("frames 2", "tilt 0 -0.3 0", "frames 30");
 			Transform box = HostRun.Find("RocketBox(Clone)").transform;
 			Assert.NotEqual(box.position, box.Find("Piece_01").position);
 			Assert.True(rocket.transform.position.x > 5);
-			Assert.True(Until(run, () => Goat.parent == null));
+			Assert.True(run.Until(() => Goat.parent == null));
 			Assert.InRange(Goat.position.y, 590, 620);
 			Assert.True(GoatScript.ySpeed > 200);
 		}
 		using (var run = Game("place EagleRocket 0 100", "place Platform_Solid -130 900"))
 		{
-			Assert.True(Until(run, () => Goat.parent != null));
+			Assert.True(run.Until(() => Goat.parent != null));
 			Assert.Equal("eagle_goat_fly", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
 			run.Do("frames 2");
 			Assert.True(HostRun.Find("EagleBox(Clone)").active);
@@ -189,7 +179,7 @@ public class PlayTests
 	{
 		using (var run = Game("place Shield_Icon 0 100", "place Platform_Solid -130 900"))
 		{
-			Assert.True(Until(run, () => GoatScript.IsShield));
+			Assert.True(run.Until(() => GoatScript.IsShield));
 			GameObject icon = HostRun.Find("Shield_Icon(Clone)");
 			Transform shield = Goat.Find("Shield(Clone)");
 			Assert.Equal("fx_shield_on", shield.GetComponent<AudioSource>().clip.name);
@@ -202,7 +192,7 @@ public class PlayTests
 			for (int i = 0; i < 60; i++) { run.Do("frames 1"); depths.Add(shield.position.z); }
 			Assert.Equal(new HashSet<float> { 0, -1000 }, depths);
 			Assert.True(GoatScript.IsShield);
-			Assert.True(Until(run, () => !GoatScript.IsShield, 300));
+			Assert.True(run.Until(() => !GoatScript.IsShield, 300));
 			Assert.Equal("fx_shield_off", shield.GetComponent<AudioSource>().clip.name);
 		}
 	}
@@ -212,19 +202,19 @@ public class PlayTests
 	{
 		using (var run = Game("place Spider 0 100", "place Platform_Solid -130 600"))
 		{
-			Assert.True(Until(run, () => GoatScript.IsDead, 120));
+			Assert.True(run.Until(() => GoatScript.IsDead, 120));
 			Assert.Equal("die", HostRun.Get<PackedSprite>("Goat").GetCurAnim().name);
 			Assert.Contains("trackEvent(\"Endless Gameplay Mode\", \"Die\", \"Level_00_test\", 1)", run.Output);
 		}
 		using (var run = Game("place Vulture 45 100", "place Platform_Solid -130 600"))
 		{
-			Assert.True(Until(run, () => GoatScript.IsDead, 120));
+			Assert.True(run.Until(() => GoatScript.IsDead, 120));
 		}
 		using (var run = Game("place Spider 70 40", "place Platform_Solid -130 600"))
 		{
 			GameObject spider = HostRun.Find("Spider(Clone)");
 			run.Do("frames 49", "hold RightArrow", "frames 50", "release RightArrow");
-			Assert.True(Until(run, () => spider.GetComponent<PackedSprite>().GetCurAnim().name == "bump", 60));
+			Assert.True(run.Until(() => spider.GetComponent<PackedSprite>().GetCurAnim().name == "bump", 60));
 			run.Do("frames 30");
 			Assert.False(GoatScript.IsDead);
 			Assert.Equal("fx_spider_die_1", spider.GetComponent<AudioSource>().clip.name);
@@ -240,13 +230,13 @@ public class PlayTests
 		using (var run = Game("place Spider 0 170", "place Platform_Solid -130 600"))
 		{
 			GameObject spider = HostRun.Find("Spider(Clone)");
-			Assert.True(Until(run, () => HostRun.Find("DashTarget(Clone)") != null, 120));
+			Assert.True(run.Until(() => HostRun.Find("DashTarget(Clone)") != null, 120));
 			Assert.Same(spider, HostRun.Get<DashTarget>("DashTarget(Clone)").attachedTo);
 			run.Do("tap");
 			Assert.True(GoatScript.isDash);
 			Assert.Contains("\"Used Dash\"", run.Output);
-			Assert.True(Until(run, () => spider.GetComponent<PackedSprite>().GetCurAnim().name == "bump", 60));
-			Assert.True(Until(run, () => GoatScript.ySpeed > 200, 60));
+			Assert.True(run.Until(() => spider.GetComponent<PackedSprite>().GetCurAnim().name == "bump", 60));
+			Assert.True(run.Until(() => GoatScript.ySpeed > 200, 60));
 			Assert.False(GoatScript.IsDead);
 		}
 	}
@@ -305,7 +295,7 @@ public class PlayTests
 			run.Do("frames 400");
 			float highest = camera.position.y;
 			Assert.True(highest > 200);
-			Until(run, () => GoatScript.ySpeed < 0);
+			run.Until(() => GoatScript.ySpeed < 0);
 			run.Do("frames 5");
 			Assert.True(Goat.position.y < highest);
 			Assert.Equal(highest, camera.position.y);
@@ -333,16 +323,16 @@ public class PlayTests
 			Assert.Equal("300", HostRun.Get<SpriteText>("HighScoreLabel").Text);
 			Transform star = HostRun.Find("ProgStar").transform;
 			float low = star.position.y;
-			Assert.True(Until(run, () => HostRun.Get<Score>("Score").MyScore > 200));
+			Assert.True(run.Until(() => HostRun.Get<Score>("Score").MyScore > 200));
 			Assert.True(star.position.y > low);
-			Assert.True(Until(run, () => Time.timeScale == 0));
+			Assert.True(run.Until(() => Time.timeScale == 0));
 			Assert.Equal("light", star.GetComponent<PackedSprite>().GetCurAnim().name);
-			Assert.True(Until(run, () => HostRun.Find("NewHighScoreEffects") != null, 30));
+			Assert.True(run.Until(() => HostRun.Find("NewHighScoreEffects") != null, 30));
 			Assert.Equal(star.parent.position.x, star.position.x);
 			float goat = Goat.position.y;
 			run.Do("frames 10");
 			Assert.Equal(goat, Goat.position.y);
-			Assert.True(Until(run, () => Time.timeScale == 1, 300));
+			Assert.True(run.Until(() => Time.timeScale == 1, 300));
 			run.Do("frames 2");
 			Assert.Null(HostRun.Find("ProgStar"));
 			Assert.Null(HostRun.Find("NewHighScoreEffects"));
@@ -359,7 +349,7 @@ public class PlayTests
 			Assert.True(tutorial.paused);
 			run.Do("click PauseButton");
 			Assert.False(tutorial.paused);
-			Assert.True(Until(run, () => HostRun.Find("Tutorial") == null));
+			Assert.True(run.Until(() => HostRun.Find("Tutorial") == null));
 			Assert.True(HostRun.Get<Score>("Score").MyScore >= 300);
 			Assert.Null(HostRun.Find("Tutorial_Tilt_text"));
 		}
