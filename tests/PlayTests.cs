@@ -15,7 +15,6 @@ public class PlayTests
 		return new HostRun().Chunk("00_test", places).Start("game").Do("frames 1");
 	}
 
-
 	/// <summary>How high the goat rises from its next bounce.</summary>
 	static float Rebound(HostRun run)
 	{
