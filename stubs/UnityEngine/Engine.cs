@@ -58,9 +58,7 @@ namespace UnityEngine
 					if (!behaviour.started && Live(go, behaviour)) { behaviour.started = true; Call(behaviour, "Start"); }
 					if (Live(go, behaviour)) Call(behaviour, "Update");
 				}
-			foreach (GameObject go in objects.Where(go => go.active && !go.destroyed && !Doomed(go)))
-				foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
-					Call(behaviour, "OnGUI");
+			foreach (GameObject go in objects) Send(go, "OnGUI");
 			guiClick = null;
 			Contacts();
 			Input.down.Clear();
@@ -139,10 +137,10 @@ namespace UnityEngine
 			touching = now;
 		}
 
-		static void Send(GameObject go, string method, object arg)
+		static void Send(GameObject go, string method, params object[] args)
 		{
 			if (!go.active || go.destroyed || Doomed(go)) return;
-			foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray()) Call(behaviour, method, arg);
+			foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray()) Call(behaviour, method, args);
 		}
 
 		static void Awake(GameObject go)
@@ -234,7 +232,7 @@ namespace UnityEngine
 		/// <summary>OnApplicationQuit to every active scene object, then the host's loop ends.</summary>
 		public static void Quit()
 		{
-			foreach (GameObject go in scene.ToArray()) Send(go, "OnApplicationQuit", null);
+			foreach (GameObject go in scene.ToArray()) Send(go, "OnApplicationQuit");
 			QuitRequested = true;
 		}
 
