@@ -51,16 +51,17 @@ public class LevelDesignTests
 	}
 
 	[Fact]
-	public void EnteringTheRestartTriggerReloadsTheLevel()
+	public void ClimbingADesignedColumnIntoTheRestartTriggerReloadsTheLevel()
 	{
 		using (var run = new HostRun().Start("00_test"))
 		{
-			run.Do("place Platform_Solid 100 300");
-			HostRun.Find("Restart").transform.position = new Vector3(0, 110, 0);
-			run.Do("frames 70");
+			for (int y = 60; y <= 540; y += 60) run.Do("place Platform_Solid 0 " + y);
+			Assert.True(run.Until(() => HostRun.Find("Goat").transform.position.y > 540, 900));
+			Assert.True(run.Until(() => HostRun.Find("Platform_Solid") == null, 60));
 			Assert.Equal("00_test", Application.loadedLevelName);
-			Assert.Null(HostRun.Find("Platform_Solid"));
-			Assert.Equal(-100, HostRun.Find("Restart").transform.position.y);
+			run.Do("frames 1");
+			Assert.Equal(40, HostRun.Find("Goat").transform.position.y);
+			Assert.Equal("sleep", HostRun.Find("Goat").GetComponent<PackedSprite>().GetCurAnim().name);
 		}
 	}
 

@@ -105,7 +105,7 @@ public static class Scenes
 		Obj("GroundScoreReference", 0, 0);
 		Add<Score>(Obj("Score", 0, 0));
 		Add<CreateLevelButton>(Obj("CreateLevelButton", 0, 0));
-		GameObject restart = Obj("Restart", 0, -100);
+		GameObject restart = Obj("Restart", 0, 600);
 		Box(restart, 320, 40, true);
 		Add<RestartLevel>(restart).level = name;
 		GameObject projectile = Obj("Projectile", 100, 60);
