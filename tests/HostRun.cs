@@ -35,11 +35,14 @@ public sealed class HostRun : IDisposable
 		return this;
 	}
 
-	/// <summary>Makes a chunk as a designer does (level-design scene, place, Create Level) in this run's own data folder.</summary>
+	/// <summary>Makes a chunk as a designer does (level-design scene, place, Create Level) in this run's own data folder, beside the shipped ones.</summary>
 	public HostRun Chunk(string scene, params string[] places)
 	{
+		string levels = Path.Combine("Resources", "SerializadedLevels");
+		Directory.CreateDirectory(Path.Combine(Folder, "Assets", levels));
+		foreach (string shipped in Directory.GetFiles(Path.Combine(Host.AssetsFolder(), levels)))
+			File.Copy(shipped, Path.Combine(Folder, "Assets", levels, Path.GetFileName(shipped)), true);
 		Data = Path.Combine(Folder, "Assets");
-		Directory.CreateDirectory(Path.Combine(Data, "Resources", "SerializadedLevels"));
 		return Start(scene).Do(places).Do("gui Create Level");
 	}
 

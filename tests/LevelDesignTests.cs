@@ -32,6 +32,13 @@ public class LevelDesignTests
 			Assert.Equal(new Vector3(50, 60, 0), HostRun.Find("Movable_Platform(Clone)").transform.position);
 			Assert.Equal(new Vector3(0, 120, 0), HostRun.Find("Platform_Solid(Clone)").transform.position);
 			Assert.Equal(new Vector3(-60, 200, 0), HostRun.Find("Cloud(Clone)").transform.position);
+			LevelLoader loader = HostRun.Get<LevelLoader>("LevelLoader");
+			Assert.Equal("00_test", loader.getCurrentLevel());
+			Assert.Equal("01_column", HostRun.Field<string>(loader, "nextLevel"));
+		}
+		using (var run = new HostRun().Start("00_test").Do("place RocketBox 0 100", "frames 2"))
+		{
+			Assert.Empty(Engine.Errors);
 		}
 	}
 
@@ -44,8 +51,8 @@ public class LevelDesignTests
 			run.Start("game").Do("frames 1");
 			Assert.Contains("error on:03_broken", run.Output);
 			var levels = HostRun.Field<IList<IList<Block>>>(HostRun.Get<LevelLoader>("LevelLoader"), "levels");
-			Assert.Equal(1, levels[0].Count);
-			Assert.Equal(0, levels[3].Count);
+			Assert.Empty(levels[0]);
+			Assert.Single(levels[3]);
 			Assert.NotNull(HostRun.Find("Platform_Solid(Clone)"));
 		}
 	}

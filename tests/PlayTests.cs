@@ -88,6 +88,13 @@ public class PlayTests
 			Assert.True(run.Until(() => Goat.position.x < -150, 60), "wrapped round: " + Goat.position.x);
 			Assert.True(Goat.localScale.x > 0);
 		}
+		using (var run = new HostRun().Start("game"))
+		{
+			run.Do("frames 50", "tilt 0 1 0", "frames 10");
+			float x = Goat.position.x;
+			run.Do("frames 6");
+			Assert.InRange(x - Goat.position.x, 29.5f, 30.5f);
+		}
 	}
 
 	[Fact]
@@ -102,9 +109,10 @@ public class PlayTests
 		}
 		using (var run = Game("place NetSpring 0 70"))
 		{
+			PackedSprite spring = HostRun.Get<PackedSprite>("NetSpring(Clone)");
 			Rebound(run);
 			net = Rebound(run);
-			Assert.Equal("NetBoing", HostRun.Get<PackedSprite>("NetSpring(Clone)").GetCurAnim().name);
+			Assert.Equal("NetBoing", spring.GetCurAnim().name);
 		}
 		Assert.InRange(ground, 75, 85);
 		Assert.InRange(tree / ground, 1.8f, 2.3f);
@@ -307,6 +315,15 @@ public class PlayTests
 			Assert.Contains(tiles, t => t.GetCurAnim() != null && t.GetCurAnim().name != "Background_art0");
 			Assert.InRange(HostRun.Find("BackgroundCamera_03").transform.position.y, -284.65f + 50, -284.65f + 70);
 			Assert.Equal("Background_03_art0", HostRun.Get<PackedSprite>("Background_03Tile(Clone)").GetCurAnim().name);
+		}
+		using (var run = new HostRun().Start("game"))
+		{
+			run.Do("frames 1");
+			typeof(Goat).GetField("y", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(GoatScript, 12000f);
+			run.Do("frames 8");
+			var upper = UnityEngine.Object.FindSceneObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(t => t.name == "BackgroundUpperTile(Clone)").Select(t => t.transform.position.y).OrderBy(y => y).ToList();
+			Assert.Equal(upper.Select((y, i) => 10316.39f + 480 + 479 * i), upper);
+			Assert.True(upper.Last() + 240 >= HostRun.Find("BackgroundUpperCamera").transform.position.y + 480);
 		}
 	}
 

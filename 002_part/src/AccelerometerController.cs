@@ -159,9 +159,11 @@ public class AccelerometerController : MonoBehaviour
                 speed = moveSpeed * acc;
             }
 
-            // Only the positive side is capped; a negative speed is not limited by maxMoveSpeed.
+            // The speed is capped at maxMoveSpeed either way.
             if (speed >= maxMoveSpeed)
                 speed = maxMoveSpeed;
+            else if (speed <= -maxMoveSpeed)
+                speed = -maxMoveSpeed;
 
             lastDir = direction;
 

@@ -74,7 +74,7 @@ public class BackgroundUpper : MonoBehaviour
         if (current.transform.position.y + (newCount * (backgroundHeight - 1)) + backgroundHeight / 2 < pos.y + height)
         {
             // Until eight tiles exist, each trigger adds a new tile on top instead of recycling
-            // one.
+            // one, and the new tile becomes the top.
             if (count < size)
             {
                 yOffeset = current.transform.position.y;
@@ -87,6 +87,7 @@ public class BackgroundUpper : MonoBehaviour
                 packedSprites[count].drawLayer = NextLayer();
                 manager.AddSprite(packedSprites[count]);
 
+                top = count;
                 count++;
             }
             else

@@ -54,14 +54,14 @@ public class BoxExplode : MonoBehaviour
             levelLoader = GameObject.Find("LevelLoader").GetComponent(typeof(LevelLoader)) as LevelLoader;
         }
 
-        // The piece list is built once, so a reused crate skips the reactivation branch and its
-        // pieces stay inactive.
+        // The piece list is built once; a reused crate switches its pieces back on.
         if (pieces == null)
         {
             pieces = new Transform[size];
             this.ySpeed = new float[size];
             this.xSpeed = new float[size];
             rotations = new float[size];
+        }
 
             for (int i = 0; i < size; i++)
             {
@@ -74,7 +74,6 @@ public class BoxExplode : MonoBehaviour
                     pieces[i].gameObject.active = true;
                 }
             }
-        }
 
         counter = 0;
 
@@ -107,6 +106,10 @@ public class BoxExplode : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // Nothing to move before the first Explode.
+        if (pieces == null)
+            return;
+
         counter++;
 
         float deltaTime = Time.deltaTime;

@@ -100,8 +100,8 @@ public class LevelLoader : MonoBehaviour{
 	}
 	
 	/// <summary>
-	/// Index 0 is returned while any level 0 chunk exists; GetBlock never removes blocks, so a
-	/// loaded level 0 chunk keeps the progression from ever being used.
+	/// Index 0 is returned while any level 0 chunk is left; GetBlock removes each one it hands out,
+	/// so the progression takes over once they are used.
 	/// </summary>
 	private int NextLevel(){
 		if (levels[0].Count > 0){
@@ -330,7 +330,11 @@ public class LevelLoader : MonoBehaviour{
 				levelCounter = (levelCounter + 1)%11;
 			} while(levels[level].Count == 0);
 		}
-		return levels[level][this.rnd.Next(levels[level].Count)];
+		Block block = levels[level][this.rnd.Next(levels[level].Count)];
+		if (level == 0){
+			levels[level].Remove(block);
+		}
+		return block;
 	}
 	
 	private void InstantiateBlock(Block block){
