@@ -100,5 +100,6 @@ public class GoogleAnalyticsFacade: IDisposable {
 	public void Dispose() {
 		//! Released the agent here
 		cls_AnalyticsAgent.Dispose();
+		cls_PELVILORLogger.Dispose();
 	}
 }

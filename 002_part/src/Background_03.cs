@@ -27,7 +27,7 @@ public class Background_03 : MonoBehaviour {
     private Score score;
     private bool canDestroy;
 
-    private int playAnim = -1;
+    private bool[] playAnim = new bool[3];
 
 	// Use this for initialization
     void Start()
@@ -77,12 +77,12 @@ public class Background_03 : MonoBehaviour {
 
         for (int i = 0; i < 3; i++)
         {
-            // The animation starts on the frame after activation, using the index recorded in
+            // The animation starts on the frame after activation, for each tile marked in
             // playAnim.
-            if (playAnim == i)
+            if (playAnim[i])
             {
                 packedSprites[i].PlayAnim(i);
-                playAnim = -1;
+                playAnim[i] = false;
             }
 
             if (backgrounds[i].transform.position.y - backgroundHeight / 2 <= transform.position.y + height / 2)
@@ -92,7 +92,7 @@ public class Background_03 : MonoBehaviour {
                     if (!backgrounds[i].active)
                     {
                         backgrounds[i].active = true;
-                        playAnim = i;
+                        playAnim[i] = true;
 
                         // Seeing the last tile arms removal, so the object is destroyed only after
                         // the view has passed the whole set.

@@ -26,7 +26,7 @@ public class Background_04 : MonoBehaviour
     private int newCount;
 
     private Score score;
-    private int playAnim = -1;
+    private bool[] playAnim = new bool[3];
 
     private System.Random rnd = new System.Random();
 
@@ -73,7 +73,7 @@ public class Background_04 : MonoBehaviour
     {
         for (int i = 0; i < 3; i++)
         {
-            if (playAnim == i)
+            if (playAnim[i])
             {
                 count++;
 
@@ -91,7 +91,7 @@ public class Background_04 : MonoBehaviour
                 else
                     packedSprites[i].PlayAnim(0);
 
-                playAnim = -1;
+                playAnim[i] = false;
             }
 
             if (backgrounds[i].transform.position.y - backgroundHeight / 2 <= transform.position.y + height / 2)
@@ -101,7 +101,7 @@ public class Background_04 : MonoBehaviour
                     if (!backgrounds[i].active)
                     {
                         backgrounds[i].active = true;
-                        playAnim = i;
+                        playAnim[i] = true;
                     }
                 }
                 else

@@ -45,7 +45,8 @@ public class GoogleAnalytics : MonoBehaviour
 		// On pause the current score is sent before the session ends.
 		if(pause)
 		{
-			tracker = GoogleAnalyticsFacade.Instance;
+			// Only an open session is ended, and only then is the tracker kept for resume.
+			tracker = isSessionStarted() ? GoogleAnalyticsFacade.Instance : null;
 			
 			if(tracker != null)
 			{

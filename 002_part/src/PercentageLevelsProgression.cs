@@ -73,7 +73,7 @@ public class PercentageLevelsProgression : IEnumerator<int> {
 			for(int index = 0; index < Progression[level].Count; index++){
 				float progressionValue = Progression[level][index];
 				// Zero weights are skipped; if no slot matches, current keeps its previous value.
-				if ((progressionValue > 0) && (value > lastProgressionValue) && (value <= lastProgressionValue + progressionValue)){
+				if ((progressionValue > 0) && (value > lastProgressionValue) && (value <= Math.Max(0, lastProgressionValue) + progressionValue)){
 					current = index;
 					break;
 				}

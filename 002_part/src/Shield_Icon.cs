@@ -49,7 +49,8 @@ public class Shield_Icon : MonoBehaviour
             }
 
             this.gameObject.active = false;
-            levelLoader.Dispose(gameObject);
+            if (levelLoader != null)
+                levelLoader.Dispose(gameObject);
         }
     }
 

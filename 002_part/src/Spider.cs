@@ -120,9 +120,9 @@ public class Spider : MonoBehaviour, ICanDispose
     		{
                 if (isDead == false)
                 {
-                    // Random.Range with ints excludes the upper bound, so this always picks
-                    // fx_die[0].
-                    audio.clip = fx_die[ Random.Range(0, 1) ];
+                    // Random.Range with ints excludes the upper bound, so this picks any of
+                    // fx_die.
+                    audio.clip = fx_die[ Random.Range(0, fx_die.Length) ];
                     audio.loop = false;
                     audio.Play();
 

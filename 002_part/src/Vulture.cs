@@ -117,8 +117,8 @@ public class Vulture : MonoBehaviour, ICanDispose
             {
                 if (isDead == false)
                 {
-                    // The int overload of Random.Range excludes 1, so only fx_die[0] plays.
-                    audio.clip = fx_die[ Random.Range(0, 1) ];
+                    // The int overload of Random.Range excludes its upper bound, so any clip can play.
+                    audio.clip = fx_die[ Random.Range(0, fx_die.Length) ];
                     audio.loop = false;
                     audio.Play();
 
