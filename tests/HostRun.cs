@@ -38,11 +38,11 @@ public sealed class HostRun : IDisposable
 	/// <summary>Makes a chunk as a designer does (level-design scene, place, Create Level) in this run's own data folder, beside the shipped ones.</summary>
 	public HostRun Chunk(string scene, params string[] places)
 	{
-		string levels = Path.Combine("Resources", "SerializadedLevels");
-		Directory.CreateDirectory(Path.Combine(Folder, "Assets", levels));
-		foreach (string shipped in Directory.GetFiles(Path.Combine(Host.AssetsFolder(), levels)))
-			File.Copy(shipped, Path.Combine(Folder, "Assets", levels, Path.GetFileName(shipped)), true);
 		Data = Path.Combine(Folder, "Assets");
+		string levels = Path.Combine(Data, "Resources", "SerializadedLevels");
+		Directory.CreateDirectory(levels);
+		foreach (string shipped in Directory.GetFiles(Path.Combine(Host.AssetsFolder(), "Resources", "SerializadedLevels")))
+			File.Copy(shipped, Path.Combine(levels, Path.GetFileName(shipped)), true);
 		return Start(scene).Do(places).Do("gui Create Level");
 	}
 
@@ -60,6 +60,10 @@ public sealed class HostRun : IDisposable
 	public static T Field<T>(object target, string name)
 	{
 		return (T) target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+	}
+	public static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	public void Dispose()

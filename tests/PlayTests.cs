@@ -319,7 +319,7 @@ public class PlayTests
 		using (var run = new HostRun().Start("game"))
 		{
 			run.Do("frames 1");
-			typeof(Goat).GetField("y", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(GoatScript, 12000f);
+			HostRun.SetField(GoatScript, "y", 12000f);
 			run.Do("frames 8");
 			var upper = UnityEngine.Object.FindSceneObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(t => t.name == "BackgroundUpperTile(Clone)").Select(t => t.transform.position.y).OrderBy(y => y).ToList();
 			Assert.Equal(upper.Select((y, i) => 10316.39f + 480 + 479 * i), upper);
@@ -398,14 +398,14 @@ public class PlayTests
 			run.Do("frames 1");
 			Score score = HostRun.Get<Score>("Score");
 			var far = HostRun.Field<IList<GameObject>>(HostRun.Get<Background_04>("BackgroundCamera_04"), "backgrounds");
-			typeof(Score).GetField("distance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(score, 75000f);
+			HostRun.SetField(score, "distance", 75000f);
 			run.Do("frames 3");
 			Assert.InRange(HostRun.Find("BackgroundCamera_04").transform.position.y, 507, 508);
 			Assert.True(far[0].active);
 			Assert.Equal("Background_04_art0", far[0].GetComponent<PackedSprite>().GetCurAnim().name);
 			for (float distance = 75000; distance <= 200000; distance += 1000)
 			{
-				typeof(Score).GetField("distance", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(score, distance);
+				HostRun.SetField(score, "distance", distance);
 				run.Do("frames 2");
 			}
 			Assert.False(far[0].active);
