@@ -64,10 +64,8 @@ public class GameOver : MonoBehaviour
 		
 		if (PlayerPrefs.HasKey(strKey))
 		{
-			string test;
-			test = PlayerPrefs.GetString(strKey);
 			// JSON numbers come back as double, hence the (int)(double) casts on stored scores.
-			dictScore = (Hashtable) Procurios.Public.JSON.JsonDecode(test);
+			dictScore = (Hashtable) Procurios.Public.JSON.JsonDecode(PlayerPrefs.GetString(strKey));
 		}
 		else
 		{
@@ -150,12 +148,11 @@ public class GameOver : MonoBehaviour
 		
 		if (PlayerPrefs.HasKey(strKey))
 		{
-			string test;
-			test = PlayerPrefs.GetString(strKey);
+			string jsonScore = PlayerPrefs.GetString(strKey);
 			
-			Debug.Log(test);
+			Debug.Log(jsonScore);
 
-			Hashtable dictScore = (Hashtable) Procurios.Public.JSON.JsonDecode(test);
+			Hashtable dictScore = (Hashtable) Procurios.Public.JSON.JsonDecode(jsonScore);
 			// Entry 0 is the highest because the list is kept in descending order. SaveScore
 			// always adds an entry before storing, so the list is non-empty whenever the key
 			// exists.

@@ -8,7 +8,7 @@ public class Score : MonoBehaviour {
 	int count;
 	float groundReference;
 	SpriteText scoreSpriteText;
-	string tempText;
+	string shownText;
 	GameObject goat;
 	
 	float height;
@@ -57,8 +57,8 @@ public class Score : MonoBehaviour {
 			// Counts under 100 are shown as 0.
 			string actualText = (count >= 100?count:0).ToString();
 			
-			if (actualText != tempText) {
-				tempText = actualText;
+			if (actualText != shownText) {
+				shownText = actualText;
 				if (scoreSpriteText != null)
 					scoreSpriteText.Text = actualText;
 			}
