@@ -69,7 +69,7 @@ public class Background : MonoBehaviour {
     void Update()
     {
         Vector3 pos = transform.position;
-        GameObject current = (backgrounds[top] as GameObject);
+        GameObject current = backgrounds[top];
         float yOffeset;
         int newAnim;
 

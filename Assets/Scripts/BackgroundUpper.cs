@@ -67,7 +67,7 @@ public class BackgroundUpper : MonoBehaviour
     void Update()
     {
         Vector3 pos = transform.position;
-        GameObject current = (backgrounds[top] as GameObject);
+        GameObject current = backgrounds[top];
         float yOffeset;
         int newAnim;
 

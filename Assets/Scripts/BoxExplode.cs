@@ -63,17 +63,17 @@ public class BoxExplode : MonoBehaviour
             rotations = new float[size];
         }
 
-            for (int i = 0; i < size; i++)
+        for (int i = 0; i < size; i++)
+        {
+            if (pieces[i] == null)
             {
-                if (pieces[i] == null)
-                {
-                    pieces[i] = transform.FindChild("Piece_0" + (i+1));
-                }
-                else
-                {
-                    pieces[i].gameObject.active = true;
-                }
+                pieces[i] = transform.FindChild("Piece_0" + (i+1));
             }
+            else
+            {
+                pieces[i].gameObject.active = true;
+            }
+        }
 
         counter = 0;
 

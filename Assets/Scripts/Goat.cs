@@ -165,11 +165,7 @@ public class Goat : MonoBehaviour
 	/// </summary>
 	private float RoundToDecimal(float num)
     {
-        var numTemp = num * precision;
-        var truncated = Mathf.Floor(numTemp);
-        var rounded = truncated / precision;
-
-        return rounded;
+        return Mathf.Floor(num * precision) / precision;
     }
 	
 	private float dashSpeed = 300f;
@@ -261,7 +257,7 @@ public class Goat : MonoBehaviour
 				var heightDiffLockTarget = colliderLockTarget.bounds.max.y + myCollider.bounds.size.y / 2 - y;
 				// v = sqrt(-2*gravity*(jump+h)). With gravity -370, jump 80 and h 0 this is
 				// sqrt(59200), about 243. If jump+h goes negative, Sqrt returns NaN.
-				ySpeed = (float)Math.Sqrt((Convert.ToDouble(-2 * gravity* (jump + heightDiffLockTarget))));
+				ySpeed = (float)Math.Sqrt(-2 * gravity* (jump + heightDiffLockTarget));
 				NextLockTargetDistance = Single.MaxValue;
 				goatActionType = GoatActionType.Default;
 				endDashNextUpdate = 2;
@@ -338,17 +334,17 @@ public class Goat : MonoBehaviour
 				platform.GetComponent<PackedSprite>().PlayAnim("Boing");
 				// The factor scales jump energy, so speed grows by its square root: 2 gives about
 				// 1.41x and 4 gives 2x.
-				ySpeed = (float)Math.Sqrt((Convert.ToDouble(-2 * gravity* (jump + heightDiff) * treeSpringJumpFactor)));
+				ySpeed = (float)Math.Sqrt(-2 * gravity* (jump + heightDiff) * treeSpringJumpFactor);
 				DoExpression(0.4f);
 			}
 			else if(platform.tag == "NetSpring")
 			{
 				platform.GetComponent<PackedSprite>().PlayAnim("NetBoing");
-				ySpeed = (float)Math.Sqrt((Convert.ToDouble(-2 * gravity* (jump + heightDiff) * netSpringJumpFactor)));
+				ySpeed = (float)Math.Sqrt(-2 * gravity* (jump + heightDiff) * netSpringJumpFactor);
 				DoExpression(0.6f);
 			}
 			else if (platform.tag != "BreakablePlatform") {
-				ySpeed = (float)Math.Sqrt((Convert.ToDouble(-2 * gravity* (jump + heightDiff))));
+				ySpeed = (float)Math.Sqrt(-2 * gravity* (jump + heightDiff));
 			}
 		}
 	}

@@ -12,7 +12,7 @@ public class Platform : MonoBehaviour, ICanDispose {
 	float halfGoatHeight;
 	public AudioClip[] fx_sound;
 
-	new void Start () {
+	void Start () {
 		goatGameObject = GameObject.Find("Goat");
 		goat = goatGameObject.GetComponent<Goat>();
 		boxCollider = GetComponent<BoxCollider>();

@@ -40,8 +40,7 @@ public class Shield : MonoBehaviour {
 	void Update () {
 		if (startCountdown) {
 			
-			float time = Time.time - startTime;
-			seconds = time;
+			seconds = Time.time - startTime;
 			
 			if (seconds > limitToBlinkSlowly && seconds < limitToBlinkFast) {
 				if (Time.time > nextBlink) {
