@@ -87,12 +87,11 @@ namespace UnityEngine.Java
 
 	public class FacebookPlugin { public void show(string appID, string appURL, string iconURL, string title, string message, Activity activity) { } }
 
-	/// <summary>Billing stand-in: every request is answered unpaid; only a test's own call may set Paid.</summary>
+	/// <summary>Billing stand-in: every request is answered unpaid.</summary>
 	public class InAppPurchasePlugin
 	{
-		public static bool Paid;
 		public void initialize(Activity activity) { }
-		public void requestPurchase(string productID, string payload) { Engine.Out.WriteLine("[java] purchase " + productID + ": " + (Paid ? "paid" : "unpaid")); }
+		public void requestPurchase(string productID, string payload) { Engine.Out.WriteLine("[java] purchase " + productID + ": unpaid"); }
 	}
 
 	/// <summary>The player's answer comes back as the Java side's message would: OnClick on the object AlertDialogPlugin.</summary>
