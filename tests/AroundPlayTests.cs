@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -153,16 +152,16 @@ public class AroundPlayTests
 			RatingDialog dialog = HostRun.Get<RatingDialog>("AlertDialogPlugin");
 			var asked = Enumerable.Range(1, 25).Where(n =>
 			{
-				int before = Regex.Matches(run.Output, "showDialog").Count;
+				int before = HostRun.Count(run.Output, "showDialog");
 				dialog.CheckToShowRateDialog();
-				return Regex.Matches(run.Output, "showDialog").Count > before;
+				return HostRun.Count(run.Output, "showDialog") > before;
 			}).ToList();
 			Assert.Equal(new[] { 5, 10, 20 }, asked);
 			run.Do("send AlertDialogPlugin OnClick LATER");
 			Assert.Equal(0, PlayerPrefs.GetInt("Rated"));
 			run.Do("send AlertDialogPlugin OnClick YES");
 			for (int i = 0; i < 10; i++) dialog.CheckToShowRateDialog();
-			Assert.Equal(3, Regex.Matches(run.Output, "showDialog").Count);
+			Assert.Equal(3, HostRun.Count(run.Output, "showDialog"));
 			Assert.Equal(5, PlayerPrefs.GetInt("LaunchedGameTimes"));
 		}
 	}
@@ -178,9 +177,9 @@ public class AroundPlayTests
 			Assert.Contains("trackEvent(\"Endless Gameplay Mode\", \"Score\", \"" + score + "\", 1)", output);
 			Assert.EndsWith("endSession()", output.Split('\n').Where(l => l.StartsWith("[java]")).Last().Trim());
 			run.Do("background off");
-			Assert.Equal(2, Regex.Matches(run.Output, "startNewSession").Count);
+			Assert.Equal(2, HostRun.Count(run.Output, "startNewSession"));
 			run.Do("quit");
-			Assert.Equal(2, Regex.Matches(run.Output, "endSession\\(\\)").Count);
+			Assert.Equal(2, HostRun.Count(run.Output, "endSession()"));
 		}
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,9 @@ public sealed class HostRun : IDisposable
 	}
 
 	public string Output { get { return output.ToString(); } }
+
+	/// <summary>How many times part stands in text.</summary>
+	public static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
 
 	public static GameObject Find(string name) { return GameObject.Find(name); }
 	public static T Get<T>(string name) where T : class { return GameObject.Find(name).GetComponent<T>(); }

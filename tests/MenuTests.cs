@@ -1,12 +1,9 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class MenuTests
 {
-	static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
-
 	[Fact]
 	public void SplashLoadsTheMenuAfterAlittleOverFourSeconds()
 	{
@@ -37,8 +34,8 @@ public class MenuTests
 			Assert.Equal(1, play.frame);
 			Engine.LoadScene("menu");
 			run.Do("frames 2");
-			Assert.Equal(1, Count(run.Output, "GoogleAnalyticsUnityPluginActivity.startNewSession(\"UA-00000000-1\", 20,"));
-			Assert.Equal(1, Count(run.Output, "trackPageView(\"/Main Menu\")"));
+			Assert.Equal(1, HostRun.Count(run.Output, "GoogleAnalyticsUnityPluginActivity.startNewSession(\"UA-00000000-1\", 20,"));
+			Assert.Equal(1, HostRun.Count(run.Output, "trackPageView(\"/Main Menu\")"));
 			Assert.Contains("InAppPurchasePlugin.initialize(com.unity3d.player.UnityPlayer.currentActivity)", run.Output);
 		}
 	}
